@@ -106,7 +106,7 @@ namespace EvriMex.Controllers
 
         public void RenewCurrentUser()
         {
-            HttpCookie authCookie = HttpContext.Current.Request.Cookies[FormsAuthentication.FormsCookieName];
+            HttpCookie authCookie = System.Web.HttpContext.Current.Request.Cookies[FormsAuthentication.FormsCookieName];
 
             if (authCookie != null)
             {
@@ -130,7 +130,7 @@ namespace EvriMex.Controllers
                     string[] roles = data.Split(',');
 
                   
-                    HttpContext.Current.User = new System.Security.Principal.GenericPrincipal(
+                    System.Web.HttpContext.Current.User = new System.Security.Principal.GenericPrincipal(
                           new FormsIdentity(renewedTicket), roles);
                 }
             }

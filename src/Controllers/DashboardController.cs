@@ -1,7 +1,7 @@
 using EvriMex.Models;
 using System;
 using System.Collections.Generic;
-using System.Data.Objects;
+using System.Data.Entity.Core.Objects;
 using System.Globalization;
 using System.Linq;
 using System.Web;
@@ -123,7 +123,7 @@ namespace EvriMex.Controllers
                     ViewBag.rating = avg;
                     ViewBag.match_count = points;
                     ViewBag.top_scorers = points1;
-                    ViewBag.news = db.News.Where(m => m.status == true).ToList();
+                    ViewBag.news = db.News.Where(m => m.status == 1).ToList();
                     return View();
                 }
                 catch (Exception ex)

@@ -11,7 +11,7 @@ using System.Web.Mvc;
 
 using EvriMex.Models;
 
-using EntityState = System.Data.EntityState;
+using EntityState = System.Data.Entity.EntityState;
 
 namespace EvriMex.Controllers
 {

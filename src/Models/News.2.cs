@@ -10,7 +10,7 @@ namespace EvriMex.Models
     /// News item as stored and shown on the site. Display names feed labels and validation
     /// messages.
     /// </summary>
-    public class News
+    public partial class News
     {
         [DisplayName("Item Id")]
         public int itemid { get; set; }
@@ -55,15 +55,6 @@ namespace EvriMex.Models
 
         [DisplayName("Related Info Link")]
         public string related_info_link { get; set; }
-
-        [DisplayName("Last Modified Datetime")] // date
-        public DateTime? last_modified_datetime { get; set; }
-
-        [DisplayName("Last Modified By")]
-        public string last_modified_by { get; set; }
-
-        [DisplayName("Status")]
-        public int? status { get; set; }
 
         [DisplayName("News Text Details")]
         public string news_text { get; set; }

@@ -7,27 +7,10 @@ using System.ComponentModel.DataAnnotations.Schema;
 
 namespace EvriMex.Models
 {
-    public class Player
+    public partial class Player
     {
-        /// <summary>
-        /// Collections start empty, so code that adds to a new Player never meets null.
-        /// </summary>
-        public Player()
-        {
-            Matches = new HashSet<Match>();
-            News = new HashSet<News>();
-            Funds = new HashSet<Fund>();
-            Match_Defender = new HashSet<Match_Defender>();
-            Match_Scorer = new HashSet<Match_Scorer>();
-        }
-
         [DisplayName("Player Id")]
         public int player_id { get; set; }
-
-        [DisplayName("Name")]
-        [StringLength(50)]
-        [Required]
-        public string name { get; set; }
 
         [DisplayName("Address")]
         public string address { get; set; }
@@ -109,9 +92,6 @@ namespace EvriMex.Models
 
         public Nullable<System.DateTime> last_logout_date { get; set; }
 
-        [DisplayName("Role")]
-        public string role { get; set; }
-
         [DisplayName("Favorite Team")]
         public string favorite_team { get; set; }
 
@@ -130,14 +110,5 @@ namespace EvriMex.Models
         public DateTime? birthday { get; set; }
 
 
-        /// <summary>
-        /// Virtual navigation collections. They start empty from the constructor and are
-        /// lazy-loaded when proxies are enabled.
-        /// </summary>
-        public virtual ICollection<Match> Matches { get; set; }
-        public virtual ICollection<News> News { get; set; }
-        public virtual ICollection<Fund> Funds { get; set; }
-        public virtual ICollection<Match_Defender> Match_Defender { get; set; }
-        public virtual ICollection<Match_Scorer> Match_Scorer { get; set; }
     }
 }

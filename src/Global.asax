@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="EvriMex.MvcApplication" Language="C#" %>

@@ -1,0 +1,7 @@
+namespace EvriMex.Models
+{
+    public class ENUM
+    {
+        public enum FUND_STATUS { ACTIVE = 1 }
+    }
+}
