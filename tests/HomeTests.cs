@@ -1,0 +1,70 @@
+using System;
+using System.Net;
+using Xunit;
+
+namespace EvriMex.Tests;
+
+/// <summary>Start, home page, error pages, player names, API template and the SignalR mapping.</summary>
+[Collection("site")]
+public class HomeTests(Site site) : IClassFixture<Site>
+{
+    [Fact]
+    public void HomePageShowsPlayedAndNextMatchesAndCounts()
+    {
+        int rovers = site.AddTeam("Rovers");
+        site.AddMatch(rovers, 3, 1, DateTime.Today.AddDays(-7));
+        site.AddMatch(rovers, null, null, DateTime.Today.AddDays(7), "Rovers Park");
+        string page = site.Browser().GetStringAsync("/").Result;
+        Assert.Contains("<td>EvriMex</td>", page);
+        Assert.Contains("<td>3 - 1</td>", page);
+        Assert.Contains("<td>Rovers</td>", page);
+        Assert.Contains("EvriMex vs Rovers", page);
+        Assert.Contains("Matches: 2", page);
+        Assert.Contains("name=\"password\"", page);
+    }
+
+    [Fact]
+    public void PlayersListsEveryName()
+    {
+        site.AddPlayer("Ana");
+        site.AddPlayer("Bo");
+        string names = site.Browser().GetStringAsync("/Players").Result;
+        Assert.Contains("\"Ana\"", names);
+        Assert.Contains("\"Bo\"", names);
+    }
+
+    [Fact]
+    public void ApiTemplateAnswersAsWritten()
+    {
+        var browser = site.Browser();
+        Assert.Equal("[\"value1\",\"value2\"]", browser.GetStringAsync("/Items").Result);
+        Assert.Equal("\"value\"", browser.GetStringAsync("/api/API/5").Result);
+        var body = new System.Net.Http.StringContent("\"x\"", System.Text.Encoding.UTF8, "application/json");
+        Assert.Equal(HttpStatusCode.NoContent, browser.PostAsync("/api/API", body).Result.StatusCode);
+        Assert.Equal(HttpStatusCode.NoContent, browser.PutAsync("/api/API/5", body).Result.StatusCode);
+        Assert.Equal(HttpStatusCode.NoContent, browser.DeleteAsync("/api/API/5").Result.StatusCode);
+    }
+
+    [Fact]
+    public void ErrorPages()
+    {
+        var browser = site.Browser();
+        Assert.Contains("an error occurred", browser.GetStringAsync("/Error").Result);
+        var unknown = browser.GetAsync("/NoSuchPage/AtAll").Result;
+        Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
+        Assert.Contains("does not exist", unknown.Content.ReadAsStringAsync().Result);
+        // An action that throws (no such match) is caught by the global HandleError filter.
+        var member = site.Member("Thrower");
+        var thrown = member.GetAsync("/Defender/Rating?match_id=999").Result;
+        Assert.Equal(HttpStatusCode.InternalServerError, thrown.StatusCode);
+        Assert.Contains("an error occurred", thrown.Content.ReadAsStringAsync().Result);
+    }
+
+    [Fact]
+    public void SignalRPathIsMappedAtLaunch()
+    {
+        var answer = site.Browser().GetAsync("/signalr").Result;
+        Assert.Equal(HttpStatusCode.OK, answer.StatusCode);
+        Assert.Contains("SignalR stand-in", answer.Content.ReadAsStringAsync().Result);
+    }
+}
