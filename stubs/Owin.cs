@@ -21,7 +21,8 @@ namespace Owin
     {
         public static IAppBuilder MapSignalR(this IAppBuilder app)
         {
-            RouteTable.Routes.Add(new Route("signalr/{*path}", new Microsoft.Owin.Host.SystemWeb.StandInHandler()));
+            var handler = new Microsoft.Owin.Host.SystemWeb.StandInHandler();
+            RouteTable.Routes.Add(new Route("signalr/{*path}", null, new RouteValueDictionary { { "path", handler } }, handler));
             return app;
         }
     }
@@ -65,8 +66,16 @@ namespace Microsoft.Owin.Host.SystemWeb
         }
     }
 
-    public class StandInHandler : IRouteHandler, IHttpHandler
+    public class StandInHandler : IRouteHandler, IHttpHandler, IRouteConstraint
     {
+        /// <summary>
+        /// The path answers requests only: no link the site builds is sent here.
+        /// </summary>
+        public bool Match(HttpContextBase httpContext, Route route, string parameterName, RouteValueDictionary values, RouteDirection routeDirection)
+        {
+            return routeDirection == RouteDirection.IncomingRequest;
+        }
+
         public bool IsReusable { get { return true; } }
 
         public IHttpHandler GetHttpHandler(RequestContext requestContext)

@@ -31,7 +31,7 @@ public sealed class Site : IDisposable
         Root = Path.Combine(dir, "site");
         RunDir = Path.Combine(dir, "run");
         Shell($"dotnet build '{Repo}/src/EvriMex.csproj' -nologo -v q && mkdir -p '{dir}' && cp -r '{Repo}/src' '{Root}'"
-            + $" && rm -rf '{Root}/obj' '{Root}/App_Data/EverDB.sqlite' '{Root}/App_Data/uploads.txt' '{Root}'/data1/images/bg*");
+            + $" && rm -rf '{Root}/obj' '{Root}/App_Data/EverDB.sqlite' '{Root}'/data1/images/bg* && : > '{Root}/App_Data/uploads.txt'");
         var start = new ProcessStartInfo("bash", new[] { Path.Combine(Repo, "run.sh") }) { RedirectStandardOutput = true, RedirectStandardError = true };
         start.Environment["PORT"] = Port.ToString();
         start.Environment["SITE_ROOT"] = Root;

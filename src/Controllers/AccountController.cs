@@ -31,7 +31,7 @@ namespace EvriMex.Controllers
                 {
                     p.name = "Jordan";
                     p.username = "jordan";
-                    p.password = "CHANGE_ME";
+                    p.password = PlayerController.Encrypt("CHANGE_ME");
                     p.role = "Admin";
                     db.Players.Add(p);
                     db.SaveChanges();
@@ -55,7 +55,8 @@ namespace EvriMex.Controllers
                     {
 
                         String pp = string.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
-                        pp = pp.Substring(0, pp.LastIndexOf(':'));
+                        if (!pp.Contains("local"))
+                            pp = pp.Substring(0, pp.LastIndexOf(':'));
 
                         Session["ProfilePic"] = pp + "/Images/Players/profile.jpg";
                     }

@@ -56,7 +56,7 @@ namespace EvriMex.Controllers
                     // so several rows in one match add up.
                     hat_tricks = scorer_matches.GroupBy(m => m.match_id).Select(group => new { goals = group.Sum(m => m.score) })
                                  .Where(m => m.goals >= 3).Count();
-                    var max_score = scorer_matches.GroupBy(m => m.match_id).Select(group => new { goals = group.First().score });
+                    var max_score = scorer_matches.GroupBy(m => m.match_id).Select(group => new { goals = group.Sum(m => m.score) });
                     if (max_score.Count() > 0)
                     {
                         highest_score = max_score.Max(m => m.goals);

@@ -27,9 +27,9 @@ namespace EvriMex.Controllers
             string str_url = string.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
             if (!str_url.Contains("local"))
                 str_url = str_url.Substring(0, (str_url.LastIndexOf(':')));
-            // The home page receives the full return address as the url parameter so it can send
-            // the user back after sign-in.
-            return RedirectToAction("Index", "Home", new { url = str_url + Request.RawUrl });
+            // The home page receives the full return address as the returnUrl parameter so it can
+            // send the user back after sign-in.
+            return RedirectToAction("Index", "Home", new { returnUrl = str_url + Request.RawUrl });
         }
 
         public ActionResult Rating(int match_id)
@@ -49,7 +49,7 @@ namespace EvriMex.Controllers
             string str_url = string.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
             if (!str_url.Contains("local"))
                 str_url = str_url.Substring(0, (str_url.LastIndexOf(':')));
-            return RedirectToAction("Index", "Home", new { url = str_url + Request.RawUrl });
+            return RedirectToAction("Index", "Home", new { returnUrl = str_url + Request.RawUrl });
         }
 
         [HttpPost]
@@ -157,7 +157,7 @@ namespace EvriMex.Controllers
             string str_url = string.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
             if (!str_url.Contains("local"))
                 str_url = str_url.Substring(0, (str_url.LastIndexOf(':')));
-            return RedirectToAction("Index", "Home", new { url = str_url + Request.RawUrl });
+            return RedirectToAction("Index", "Home", new { returnUrl = str_url + Request.RawUrl });
         }
     }
 }

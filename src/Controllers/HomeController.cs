@@ -17,13 +17,13 @@ namespace EvriMex.Controllers
         private EverDBEntities db = new EverDBEntities();
 
         // GET: Home
-        public ActionResult Index(string login = "")
+        public ActionResult Index(string returnUrl = "")
         {
             var matches = db.Matches.ToList();
             var match_details = new List<Match_Details>();
             var teams = db.Teams.ToList();
 
-            Session["returnAfterLoginToUrl"] = login;
+            Session["returnAfterLoginToUrl"] = returnUrl;
 
 
             foreach (var item in matches)
@@ -98,7 +98,7 @@ namespace EvriMex.Controllers
             else
                 Session["nextMatch"] = null;
 
-            Session["loginWindow"] = login;
+            Session["loginWindow"] = returnUrl;
 
             int played_matches_count = db.Matches.Count();
             int opponent_team_count = db.Teams.Count();
@@ -146,7 +146,7 @@ namespace EvriMex.Controllers
                 URL = URL.Substring(0, URL.LastIndexOf(':'));
             }
 
-            return RedirectToAction("Index", "Home", new { login = URL + Request.RawUrl });
+            return RedirectToAction("Index", "Home", new { returnUrl = URL + Request.RawUrl });
         }
 
         public void settings()
@@ -202,8 +202,8 @@ namespace EvriMex.Controllers
                 URL = URL.Substring(0, URL.LastIndexOf(':'));
             }
 
-            string allStatus = "bg1," + bg1 + Environment.NewLine + "bg2,"
-                + bg2 + Environment.NewLine + "bg3," + bg3;
+            string allStatus = "bg1," + bg1 + "\r\n" + "bg2,"
+                + bg2 + "\r\n" + "bg3," + bg3;
 
             string path = Server.MapPath("~/App_Data/uploads.txt");
             System.IO.File.WriteAllText(path, allStatus);
@@ -282,7 +282,7 @@ namespace EvriMex.Controllers
                 URL = URL.Substring(0, URL.LastIndexOf(':'));
             }
 
-            return RedirectToAction("Index", "Home", new { login = URL + Request.RawUrl });
+            return RedirectToAction("Index", "Home", new { returnUrl = URL + Request.RawUrl });
         }
 
         public ActionResult SendEmail(string name, string sub, string body)

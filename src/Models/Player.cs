@@ -53,10 +53,9 @@ namespace EvriMex.Models
         public int status { get; set; }
 
         /// <summary>
-        /// At most 2 characters and must be present.
+        /// At most 2 characters, and optional.
         /// </summary>
         [DisplayName("Position")]
-        [Required]
         [StringLength(2)]
         public string position { get; set; }
 
