@@ -564,7 +564,7 @@ namespace EvriMex.Controllers
                     {
                         match.Players.Clear();
                         db.SaveChanges();
-                        return RedirectToAction("selectTeam", "Match");
+                        return RedirectToAction("selectTeam", "Match", new { match_id = match_id });
                     }
 
                     match.Players.Add(db.Players.First(m => m.name == name));
@@ -577,7 +577,7 @@ namespace EvriMex.Controllers
             }
             catch
             {
-                return RedirectToAction("selectTeam", "Match");
+                return RedirectToAction("selectTeam", "Match", new { match_id = match_id });
             }
         }
 
