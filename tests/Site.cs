@@ -105,6 +105,16 @@ public sealed class Site : IDisposable
         })).Result;
     }
 
+    /// <summary>Opens the page of a form, then posts the form with the page's anti-forgery token.</summary>
+    public static HttpResponseMessage PostForm(HttpClient browser, string address, params (string, string)[] fields)
+    {
+        string page = browser.GetStringAsync(address).Result;
+        var token = System.Text.RegularExpressions.Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]*)\"");
+        var form = new List<KeyValuePair<string, string>> { KeyValuePair.Create("__RequestVerificationToken", token.Groups[1].Value) };
+        foreach (var (name, value) in fields) form.Add(KeyValuePair.Create(name, value));
+        return browser.PostAsync(address, new FormUrlEncodedContent(form)).Result;
+    }
+
     /// <summary>A browser signed in as a new player with this role.</summary>
     public HttpClient Member(string name, string role = "Player")
     {
