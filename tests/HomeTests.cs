@@ -1,10 +1,14 @@
 using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Net;
+using System.Threading;
 using Xunit;
 
 namespace EvriMex.Tests;
 
-/// <summary>Start, home page, error pages, player names, API template and the SignalR mapping.</summary>
+/// <summary>Start, home page, contact e-mail, error pages, player names, API template and SignalR.</summary>
 [Collection("site")]
 public class HomeTests(Site site) : IClassFixture<Site>
 {
@@ -66,5 +70,25 @@ public class HomeTests(Site site) : IClassFixture<Site>
         var answer = site.Browser().GetAsync("/signalr").Result;
         Assert.Equal(HttpStatusCode.OK, answer.StatusCode);
         Assert.Contains("SignalR stand-in", answer.Content.ReadAsStringAsync().Result);
+    }
+
+    [Fact]
+    public void ContactMessageLandsInTheMailboxAndIsFalseWithoutTheMailServer()
+    {
+        string log = Path.Combine(site.RunDir, "smtp.log");
+        for (int i = 0; i < 60 && !(File.Exists(log) && File.ReadAllText(log).Contains("SMTP stand-in on")); i++) Thread.Sleep(500);
+        var member = site.Member("Writer");
+        var id = site.Sql("SELECT player_id FROM Players WHERE name = 'Writer'");
+        const string address = "/Home/SendEmail?name=Ann&sub=Kit%20order&body=Two%20shirts%20please";
+        Assert.Equal("true", member.GetStringAsync(address).Result);
+        string mail = File.ReadAllText(Directory.GetFiles(Path.Combine(site.RunDir, "mailbox", "new")).Single());
+        foreach (var part in new[] { "Subject: Kit order", "I am Ann", "Two shirts please", $"Player Id: {id}", "Role: Player", "Name: Writer" })
+            Assert.Contains(part, mail);
+        using (var standIn = Process.GetProcessById(int.Parse(File.ReadAllText(Path.Combine(site.RunDir, "smtp.pid")))))
+        {
+            standIn.Kill();
+            standIn.WaitForExit();
+        }
+        Assert.Equal("false", member.GetStringAsync(address).Result);
     }
 }

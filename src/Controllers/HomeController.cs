@@ -303,7 +303,7 @@ namespace EvriMex.Controllers
                 }
 
                 MailMessage mail = new MailMessage();
-                SmtpClient SmtpServer = new SmtpClient("smtp.gmail.com");
+                SmtpClient SmtpServer = new SmtpClient(System.Configuration.ConfigurationManager.AppSettings["SmtpHost"]);
 
                 mail.Body = "I am " + name + "\n-----------------------------\nMessage: \n" + body
                     + " \n-----------------------------\nUser Information:\nPlayer Id: " + Session["Id"] +
