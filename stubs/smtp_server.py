@@ -3,8 +3,8 @@
 # Debian's aiosmtpd does the work: it listens with STARTTLS, checks the login against the
 # user name and password given here, and stores each message it receives in a Maildir
 # (MAILBOX/new/, one file a message). The certificate for localhost is made with openssl
-# when missing and added to Mono's trust store (cert-sync --user), so that the site's
-# SmtpClient trusts it.
+# when missing and added to Mono's trust store (cert-sync --user) at every start, so that the
+# site's SmtpClient trusts it.
 #   /usr/bin/python3 smtp_server.py --port 587 --user U --password P --mailbox DIR --cert FILE.pem
 import argparse
 import os
@@ -30,6 +30,10 @@ if not os.path.exists(args.cert):
     subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "3650",
                     "-subj", "/CN=localhost", "-addext", "subjectAltName=DNS:localhost",
                     "-keyout", args.cert, "-out", args.cert], check=True, capture_output=True)
+# At every start, since another certificate for localhost may have taken its place. cert-sync
+# drops a trusted certificate of the same subject after adding the new one: the second run
+# adds it back.
+for _ in range(2):
     subprocess.run(["cert-sync", "--user", args.cert], check=True, capture_output=True)
 
 context = ssl.create_default_context(ssl.Purpose.CLIENT_AUTH)
