@@ -7,11 +7,6 @@ namespace EvriMex.Controllers
     /// </summary>
     public class Match_Details
     {
-        public Match_Details()
-        {
-
-        }
-
         /// <summary>
         /// Arguments map in order to team_one, team_two, team_one_score, team_two_score, venue,
         /// duration, match_type, match_date, match_id, match_description, rating and players.
