@@ -39,11 +39,7 @@ public class AccountTests(Site site) : IClassFixture<Site>
         var browser = site.Browser();
         var home = browser.GetAsync("/Chat").Result;
         Assert.Equal("/", home.RequestMessage.RequestUri.AbsolutePath);
-        var back = browser.PostAsync("/Account/Login", new System.Net.Http.FormUrlEncodedContent(new[]
-        {
-            System.Collections.Generic.KeyValuePair.Create("username", "returner"),
-            System.Collections.Generic.KeyValuePair.Create("password", "secret1"),
-        })).Result;
+        var back = Site.SignIn(browser, "returner", "secret1", openHome: false);
         Assert.EndsWith("/Chat", back.RequestMessage.RequestUri.AbsolutePath);
         Assert.Contains("<h2>Chat</h2>", back.Content.ReadAsStringAsync().Result);
     }

@@ -37,8 +37,6 @@ public sealed class Site : IDisposable
         start.Environment["SITE_ROOT"] = Root;
         start.Environment["RUN_DIR"] = RunDir;
         process = Process.Start(start);
-        process.OutputDataReceived += (s, e) => { };
-        process.ErrorDataReceived += (s, e) => { };
         process.BeginOutputReadLine();
         process.BeginErrorReadLine();
         using var client = Browser();
@@ -95,10 +93,10 @@ public sealed class Site : IDisposable
         Convert.ToInt32(Sql("INSERT INTO Matches (team_one, team_two, team_one_score, team_two_score, venue, match_type, match_date) "
             + "VALUES ((SELECT team_id FROM Teams WHERE name = 'EvriMex'), $0, $1, $2, $3, '11 Side', $4) RETURNING match_id", opponent, ours, theirs, venue, date));
 
-    /// <summary>Opens the home page, then posts the login form on it, as a visitor does.</summary>
-    public static HttpResponseMessage SignIn(HttpClient browser, string username, string password)
+    /// <summary>Opens the home page (unless the visitor was just sent there), then posts the login form on it.</summary>
+    public static HttpResponseMessage SignIn(HttpClient browser, string username, string password, bool openHome = true)
     {
-        browser.GetAsync("/").Result.EnsureSuccessStatusCode();
+        if (openHome) browser.GetAsync("/").Result.EnsureSuccessStatusCode();
         return browser.PostAsync("/Account/Login", new FormUrlEncodedContent(new[]
         {
             KeyValuePair.Create("username", username), KeyValuePair.Create("password", password),
