@@ -12,6 +12,8 @@ public class AccountTests(Site site) : IClassFixture<Site>
     public void FirstLoginMakesJordanThenLogOffAndLogInAgain()
     {
         site.Sql("DELETE FROM Players");
+        Assert.Equal("?returnUrl=failed", Site.SignIn(site.Browser(), "mallory", "guess").RequestMessage.RequestUri.Query);
+        site.Sql("DELETE FROM Players");
         var browser = site.Browser();
         var first = Site.SignIn(browser, "jordan", "CHANGE_ME");
         Assert.Equal("/Dashboard", first.RequestMessage.RequestUri.AbsolutePath);

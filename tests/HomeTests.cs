@@ -17,13 +17,15 @@ public class HomeTests(Site site) : IClassFixture<Site>
     {
         int rovers = site.AddTeam("Rovers");
         site.AddMatch(rovers, 3, 1, DateTime.Today.AddDays(-7));
+        site.AddMatch(rovers, null, null, DateTime.Today.AddDays(30), "Far Park");
         site.AddMatch(rovers, null, null, DateTime.Today.AddDays(7), "Rovers Park");
         string page = site.Browser().GetStringAsync("/").Result;
         Assert.Contains("<td>EvriMex</td>", page);
         Assert.Contains("<td>3 - 1</td>", page);
         Assert.Contains("<td>Rovers</td>", page);
         Assert.Contains("EvriMex vs Rovers", page);
-        Assert.Contains("Matches: 2", page);
+        Assert.Contains("at Rovers Park", page);
+        Assert.Contains("Played matches: 1", page);
         Assert.Contains("name=\"password\"", page);
     }
 
@@ -57,9 +59,8 @@ public class HomeTests(Site site) : IClassFixture<Site>
         var unknown = browser.GetAsync("/NoSuchPage/AtAll").Result;
         Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
         Assert.Contains("does not exist", unknown.Content.ReadAsStringAsync().Result);
-        // An action that throws (no such match) is caught by the global HandleError filter.
-        var member = site.Member("Thrower");
-        var thrown = member.GetAsync("/Defender/Rating?match_id=999").Result;
+        // An action that throws (no match id to bind) is caught by the global HandleError filter.
+        var thrown = browser.GetAsync("/Match/selectTeam").Result;
         Assert.Equal(HttpStatusCode.InternalServerError, thrown.StatusCode);
         Assert.Contains("an error occurred", thrown.Content.ReadAsStringAsync().Result);
     }

@@ -15,15 +15,20 @@ public class MatchTests(Site site) : IClassFixture<Site>
     long Count(string table, int match) => (long)site.Sql($"SELECT COUNT(*) FROM {table} WHERE match_id = $0", match);
 
     [Fact]
-    public void CreateFormIsForAdminsAndOffersOpponentsAndTypes()
+    public void CreateAndEditAreForAdminsAndTheFormOffersOpponentsAndTypes()
     {
-        site.AddTeam("Wanderers");
+        int wanderers = site.AddTeam("Wanderers"), match = site.AddMatch(wanderers, null, null, new DateTime(2030, 7, 1), "Kept ground");
         string form = site.Member("Creator", "Admin").GetStringAsync("/Match/Create").Result;
         Assert.Contains(">Wanderers</option>", form);
         Assert.DoesNotContain(">EvriMex</option>", form);
         Assert.Contains(">11 Side</option>", form);
         Assert.Contains(">5 Side</option>", form);
-        Assert.Equal("/Dashboard", site.Member("NotAdmin").GetAsync("/Match/Create").Result.RequestMessage.RequestUri.AbsolutePath);
+        var player = site.Member("NotAdmin");
+        Assert.Equal("/Dashboard", player.GetAsync("/Match/Create").Result.RequestMessage.RequestUri.AbsolutePath);
+        string tokenPage = $"/Defender/Rating?match_id={match}";
+        Assert.Equal("/Dashboard", Site.PostForm(player, tokenPage, "/Match/Create", MatchForm(wanderers, "1", "", "Player's ground", "2030-07-02 12:00")).RequestMessage.RequestUri.AbsolutePath);
+        Assert.Equal("/Dashboard", Site.PostForm(player, tokenPage, $"/Match/Edit/{match}", [.. MatchForm(wanderers, "1", "", "Player's ground", "2030-07-02 12:00"), ("match_id", $"{match}"), ("team_one", "1")]).RequestMessage.RequestUri.AbsolutePath);
+        Assert.Equal(0L, site.Sql("SELECT COUNT(*) FROM Matches WHERE venue = 'Player''s ground'"));
     }
 
     [Fact]
@@ -87,7 +92,7 @@ public class MatchTests(Site site) : IClassFixture<Site>
         var member = site.Member("Recorder");
         string form = member.GetStringAsync($"/Score/Create?match_id={match}").Result;
         Assert.Equal(6, form.Split("name=\"player_id\"").Length - 1);
-        (string, string)[] goals = [("player_id", $"{scorer}"), ("player_id", $"{helper}"), ("score_description", "header"),
+        (string, string)[] goals = [("player_id", $"{scorer}"), ("player_id", $"{helper}"), ("score_description", "header, far post"),
             ("player_id", $"{scorer}"), ("player_id", $"{helper}"), ("score_description", "volley"),
             ("player_id", $"{scorer}"), ("player_id", ""), ("score_description", "solo")];
         for (int post = 0; post < 2; post++)
@@ -102,7 +107,7 @@ public class MatchTests(Site site) : IClassFixture<Site>
         Assert.Equal(3L, Count("Match_Scorer", match));
 
         string details = member.GetStringAsync($"/Match/Details/{match}").Result;
-        Assert.Contains("<td>Goalgetter</td><td>Striker</td><td>2</td><td>Helper</td><td>header</td>", details);
+        Assert.Contains("<td>Goalgetter</td><td>Striker</td><td>2</td><td>Helper</td><td>header, far post</td>", details);
         Assert.Equal(HttpStatusCode.NotFound, member.GetAsync("/Match/Details/9999").Result.StatusCode);
     }
 
@@ -141,11 +146,11 @@ public class MatchTests(Site site) : IClassFixture<Site>
         Assert.Contains("Rating and description of player is required.", partial.Content.ReadAsStringAsync().Result);
         Assert.Equal("old", site.Sql("SELECT rate_description FROM Match_Defender WHERE match_id = $0", match));
 
-        Site.PostForm(member, address, ("player_id", $"{back}"), ("rating", "8"), ("rate_description", "calm"), ("player_id", $"{back}"), ("rating", "2"), ("rate_description", "again"));
+        Site.PostForm(member, address, ("player_id", $"{back}"), ("rating", "8"), ("rate_description", "calm, strong"), ("player_id", $"{back}"), ("rating", "2"), ("rate_description", "again"));
         Assert.Equal(1L, Count("Match_Defender", match));
         Assert.Equal(8L, site.Sql("SELECT rating FROM Match_Defender WHERE match_id = $0 AND player_id = $1", match, back));
         Assert.Contains("<td>Fullback</td>", member.GetStringAsync("/Defender").Result);
-        Assert.Contains("<td>Fullback</td><td>Defender</td><td>8</td><td>calm</td>", member.GetStringAsync($"/Match/Details/{match}").Result);
+        Assert.Contains("<td>Fullback</td><td>Defender</td><td>8</td><td>calm, strong</td>", member.GetStringAsync($"/Match/Details/{match}").Result);
     }
 
     [Fact]
@@ -157,7 +162,9 @@ public class MatchTests(Site site) : IClassFixture<Site>
         site.Sql("INSERT INTO Match_Scorer (player_id, match_id, score) VALUES ($0, $1, 2)", one, match);
         site.Sql("INSERT INTO Match_Defender (player_id, match_id, rating) VALUES ($0, $1, 5)", two, match);
         var admin = site.Member("Remover", "Admin");
-        Assert.Equal("/Match", admin.GetAsync($"/Match/DeleteConfirmed/{match}").Result.RequestMessage.RequestUri.AbsolutePath);
+        Assert.Equal(HttpStatusCode.NotFound, admin.GetAsync($"/Match/DeleteConfirmed/{match}").Result.StatusCode);
+        Assert.Equal(1L, Count("Matches", match));
+        Assert.Equal("/Match", Site.PostForm(admin, "/Match", $"/Match/DeleteConfirmed/{match}").RequestMessage.RequestUri.AbsolutePath);
         foreach (var table in new[] { "Matches", "Match_Scorer", "Match_Defender", "Match_Player" })
             Assert.Equal(0L, Count(table, match));
     }

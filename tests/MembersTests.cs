@@ -16,7 +16,7 @@ public class MembersTests(Site site) : IClassFixture<Site>
         int striker = site.AddPlayer("Striker"), winger = site.AddPlayer("Winger");
         int match = site.AddMatch(site.AddTeam("United"), 4, 0, new DateTime(2026, 3, 1, 15, 0, 0));
         site.Sql("INSERT INTO Match_Player (match_id, player_id) VALUES ($0, $1)", match, striker);
-        site.Sql("INSERT INTO Match_Scorer (player_id, match_id, score, assist_player_id) VALUES ($0, $1, 2, $2), ($0, $1, 1, NULL), ($2, $1, 1, $0)",
+        site.Sql("INSERT INTO Match_Scorer (player_id, match_id, score, assist_player_id) VALUES ($0, $1, 2, $2), ($0, $1, 1, NULL), ($2, $1, 2, $0)",
             striker, match, winger);
         site.Sql("INSERT INTO Match_Defender (player_id, match_id, rating) VALUES ($0, $1, 7)", striker, match);
         site.Sql("INSERT INTO News (itemid, headline, last_modified_datetime, status) VALUES (1, 'Cup final on Sunday', $0, 1), (2, 'Old news', $0, 0)", DateTime.Now);
@@ -24,7 +24,7 @@ public class MembersTests(Site site) : IClassFixture<Site>
         Site.SignIn(browser, "striker", "secret1");
         string page = browser.GetStringAsync("/Dashboard").Result;
         foreach (var row in new[] { ("Matches played", "1"), ("Goals", "3"), ("Goals per match", "3"), ("Hat-tricks", "1"),
-            ("Highest score in a match", "3"), ("Assists", "1"), ("Solo goals", "1"), ("Average rating", "7") })
+            ("Highest score in a match", "3"), ("Assists", "2"), ("Solo goals", "1"), ("Average rating", "7") })
             Assert.Contains($"<td>{row.Item1}</td><td>{row.Item2}</td>", page);
         Assert.Contains("<tr><td>2026-03-01</td><td>1</td></tr>", page);
         Assert.Contains("<tr><td>Striker</td><td>3</td></tr>", page);

@@ -31,7 +31,7 @@ public sealed class Site : IDisposable
         Root = Path.Combine(dir, "site");
         RunDir = Path.Combine(dir, "run");
         Shell($"dotnet build '{Repo}/src/EvriMex.csproj' -nologo -v q && mkdir -p '{dir}' && cp -r '{Repo}/src' '{Root}'"
-            + $" && rm -rf '{Root}/obj' '{Root}/App_Data/EverDB.sqlite' '{Root}'/data1/images/bg* && : > '{Root}/App_Data/uploads.txt'");
+            + $" && rm -rf '{Root}/obj' '{Root}/App_Data/EverDB.sqlite' '{Root}'/data1/images/bg* '{Root}/App_Data/uploads.txt'");
         var start = new ProcessStartInfo("bash", new[] { Path.Combine(Repo, "run.sh") }) { RedirectStandardOutput = true, RedirectStandardError = true };
         start.Environment["PORT"] = Port.ToString();
         start.Environment["SITE_ROOT"] = Root;
@@ -104,9 +104,13 @@ public sealed class Site : IDisposable
     }
 
     /// <summary>Opens the page of a form, then posts the form with the page's anti-forgery token.</summary>
-    public static HttpResponseMessage PostForm(HttpClient browser, string address, params (string, string)[] fields)
+    public static HttpResponseMessage PostForm(HttpClient browser, string address, params (string, string)[] fields) =>
+        PostForm(browser, address, address, fields);
+
+    /// <summary>Posts to the address with the anti-forgery token of another page.</summary>
+    public static HttpResponseMessage PostForm(HttpClient browser, string tokenPage, string address, params (string, string)[] fields)
     {
-        string page = browser.GetStringAsync(address).Result;
+        string page = browser.GetStringAsync(tokenPage).Result;
         var token = System.Text.RegularExpressions.Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]*)\"");
         var form = new List<KeyValuePair<string, string>> { KeyValuePair.Create("__RequestVerificationToken", token.Groups[1].Value) };
         foreach (var (name, value) in fields) form.Add(KeyValuePair.Create(name, value));

@@ -36,11 +36,9 @@ namespace EvriMex.Controllers
                     db.Players.Add(p);
                     db.SaveChanges();
                 }
-                else
-                {
-                    string pass = PlayerController.Encrypt(player.password);
-                    p = db.Players.First(m => m.username == player.username && m.password == pass);
-                }
+                // The first admin, too, signs in only with its own username and password.
+                string pass = PlayerController.Encrypt(player.password);
+                p = db.Players.First(m => m.username == player.username && m.password == pass);
                 if (p != null)
                 {
                     Session["Name"] = p.name;
@@ -56,7 +54,7 @@ namespace EvriMex.Controllers
 
                         String pp = string.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
                         if (!pp.Contains("local"))
-                            pp = pp.Substring(0, pp.LastIndexOf(':'));
+                            pp = string.Format("{0}://{1}", Request.Url.Scheme, Request.Url.Host);
 
                         Session["ProfilePic"] = pp + "/Images/Players/profile.jpg";
                     }

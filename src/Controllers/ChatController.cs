@@ -88,7 +88,7 @@ namespace EvriMex.Controllers
 
                 if (!url.Contains("local"))
                 {
-                    url = url.Substring(0, url.LastIndexOf(':'));
+                    url = string.Format("{0}://{1}", Request.Url.Scheme, Request.Url.Host);
                 }
 
                 return RedirectToAction("Index", "Home", new { returnUrl = url + Request.RawUrl });

@@ -44,12 +44,12 @@ namespace EvriMex.Controllers
                     }
                     int assist = 0;
                     // Assists are counted across every scorer row, not just this player's own
-                    // goals.
+                    // goals; a row holds as many assisted goals as its score.
                     foreach (var m in db.Match_Scorer.ToList())
                     {
                         if (m.assist_player_id == id && m.assist_player_id != null)
                         {
-                            assist++;
+                            assist += m.score;
                         }
                     }
                     // A hat-trick is counted per match once that match's summed score reaches 3,
@@ -136,7 +136,7 @@ namespace EvriMex.Controllers
                 string baseUrl = string.Format("{0}://{1}{2}", Request.Url.Scheme,Request.Url.Authority, Url.Content("~"));
                 if (!baseUrl.Contains("local"))
                 {
-                    baseUrl = baseUrl.Substring(0, baseUrl.LastIndexOf(':'));
+                    baseUrl = string.Format("{0}://{1}", Request.Url.Scheme, Request.Url.Host);
                 }
                 return RedirectToAction("Index", "Home", new { returnurl = baseUrl + Request.RawUrl });
             }

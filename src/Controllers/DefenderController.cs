@@ -26,7 +26,7 @@ namespace EvriMex.Controllers
             }
             string str_url = string.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
             if (!str_url.Contains("local"))
-                str_url = str_url.Substring(0, (str_url.LastIndexOf(':')));
+                str_url = string.Format("{0}://{1}", Request.Url.Scheme, Request.Url.Host);
             // The home page receives the full return address as the returnUrl parameter so it can
             // send the user back after sign-in.
             return RedirectToAction("Index", "Home", new { returnUrl = str_url + Request.RawUrl });
@@ -37,6 +37,10 @@ namespace EvriMex.Controllers
             if (Session["Name"] != null)
             {
                 Match match = db.Matches.Find(match_id);
+                if (match == null)
+                {
+                    return HttpNotFound();
+                }
 
                 // Added on every GET so the view always shows the prompt.
                 ModelState.AddModelError(string.Empty, "Please add rating for defender(s) in this match.");
@@ -48,7 +52,7 @@ namespace EvriMex.Controllers
             }
             string str_url = string.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
             if (!str_url.Contains("local"))
-                str_url = str_url.Substring(0, (str_url.LastIndexOf(':')));
+                str_url = string.Format("{0}://{1}", Request.Url.Scheme, Request.Url.Host);
             return RedirectToAction("Index", "Home", new { returnUrl = str_url + Request.RawUrl });
         }
 
@@ -59,10 +63,10 @@ namespace EvriMex.Controllers
             if (Session["Name"] != null)
             {
                 Match match = db.Matches.Find(match_id);
-                // Form fields with repeated names arrive comma-joined; a comma inside a
-                // description would shift the pairing of descriptions to players.
+                // Form fields with repeated names arrive comma-joined, so the descriptions, which
+                // may hold commas, are taken one by one.
                 string[] player_id = Request["player_id"].Split(',');
-                string[] rate_description = Request["rate_description"].Split(',');
+                string[] rate_description = Request.Form.GetValues("rate_description");
                 string[] rating = Request["rating"].Split(',');
 
                 // Empty entries are dropped so blank rows do not count, which also means the
@@ -156,7 +160,7 @@ namespace EvriMex.Controllers
             }
             string str_url = string.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
             if (!str_url.Contains("local"))
-                str_url = str_url.Substring(0, (str_url.LastIndexOf(':')));
+                str_url = string.Format("{0}://{1}", Request.Url.Scheme, Request.Url.Host);
             return RedirectToAction("Index", "Home", new { returnUrl = str_url + Request.RawUrl });
         }
     }

@@ -51,7 +51,7 @@ namespace EvriMex.Controllers
                 .OrderByDescending(m => m.match_date).Take(4).ToList();
 
             var latest_mathces_to_be_played = match_details.Where(m => m.team_one_score == null && m.team_two_score == null
-            && m.match_date >= DateTime.Now.Date).OrderByDescending(m => m.match_date).Take(1).ToList();
+            && m.match_date >= DateTime.Now.Date).OrderBy(m => m.match_date).Take(1).ToList();
 
             if (latest_matches_played.Count > 0)
             {
@@ -100,7 +100,7 @@ namespace EvriMex.Controllers
 
             Session["loginWindow"] = returnUrl;
 
-            int played_matches_count = db.Matches.Count();
+            int played_matches_count = db.Matches.Count(m => m.team_one_score != null && m.team_two_score != null);
             int opponent_team_count = db.Teams.Count();
             int ever_players_count = db.Players.Count();
 
@@ -143,7 +143,7 @@ namespace EvriMex.Controllers
 
             if (!URL.Contains("local"))
             {
-                URL = URL.Substring(0, URL.LastIndexOf(':'));
+                URL = string.Format("{0}://{1}", Request.Url.Scheme, Request.Url.Host);
             }
 
             return RedirectToAction("Index", "Home", new { returnUrl = URL + Request.RawUrl });
@@ -154,7 +154,8 @@ namespace EvriMex.Controllers
             try
             {
 
-                string allBGPath = System.IO.File.ReadAllText(Server.MapPath("~/App_Data/uploads.txt"));
+                string allBGPath = System.IO.File.Exists(Server.MapPath("~/App_Data/uploads.txt"))
+                    ? System.IO.File.ReadAllText(Server.MapPath("~/App_Data/uploads.txt")) : "";
 
                 var all_Paths = allBGPath.Split('\r');
 
@@ -175,7 +176,7 @@ namespace EvriMex.Controllers
 
                     if (!URL.Contains("local"))
                     {
-                        URL = URL.Substring(0, URL.LastIndexOf(':'));
+                        URL = string.Format("{0}://{1}", Request.Url.Scheme, Request.Url.Host);
                     }
                     var path1 = URL + "/data1/images/e30.jpg";
                     var path2 = URL + "/data1/images/e18.jpg";
@@ -199,7 +200,7 @@ namespace EvriMex.Controllers
 
             if (!URL.Contains("local"))
             {
-                URL = URL.Substring(0, URL.LastIndexOf(':'));
+                URL = string.Format("{0}://{1}", Request.Url.Scheme, Request.Url.Host);
             }
 
             string allStatus = "bg1," + bg1 + "\r\n" + "bg2,"
@@ -215,7 +216,7 @@ namespace EvriMex.Controllers
 
             if (!URL.Contains("local"))
             {
-                URL = URL.Substring(0, URL.LastIndexOf(':'));
+                URL = string.Format("{0}://{1}", Request.Url.Scheme, Request.Url.Host);
             }
 
             Regex rgx = new Regex("[^a-zA-Z0-9 -]");
@@ -279,7 +280,7 @@ namespace EvriMex.Controllers
 
             if (!URL.Contains("local"))
             {
-                URL = URL.Substring(0, URL.LastIndexOf(':'));
+                URL = string.Format("{0}://{1}", Request.Url.Scheme, Request.Url.Host);
             }
 
             return RedirectToAction("Index", "Home", new { returnUrl = URL + Request.RawUrl });

@@ -79,7 +79,7 @@ namespace EvriMex.Controllers
                 + Url.Content("~");
             if (!scriptName.Contains("local"))
             {
-                scriptName = scriptName.Substring(0, scriptName.LastIndexOf(':'));
+                scriptName = Request.Url.Scheme + System.Uri.SchemeDelimiter + Request.Url.Host;
             }
 
             return RedirectToAction("Index", "Home", new { returnUrl = scriptName + Request.RawUrl });
@@ -200,7 +200,7 @@ namespace EvriMex.Controllers
                 + Url.Content("~");
             if (!scriptName.Contains("local"))
             {
-                scriptName = scriptName.Substring(0, scriptName.LastIndexOf(':'));
+                scriptName = Request.Url.Scheme + System.Uri.SchemeDelimiter + Request.Url.Host;
             }
 
             return RedirectToAction("Index", "Home", new { returnUrl = scriptName + Request.RawUrl });
@@ -214,6 +214,8 @@ namespace EvriMex.Controllers
         {
             if (Session["Name"] != null)
             {
+                if (!Session["Role"].ToString().Equals("Admin"))
+                    return RedirectToAction("Index", "Dashboard");
                 var teams = db.Teams.ToList();
                 try
                 {
@@ -270,7 +272,7 @@ namespace EvriMex.Controllers
                 + Url.Content("~");
             if (!scriptName.Contains("local"))
             {
-                scriptName = scriptName.Substring(0, scriptName.LastIndexOf(':'));
+                scriptName = Request.Url.Scheme + System.Uri.SchemeDelimiter + Request.Url.Host;
             }
 
             return RedirectToAction("Index", "Home", new { returnUrl = scriptName + Request.RawUrl });
@@ -306,7 +308,7 @@ namespace EvriMex.Controllers
             }
 
             var teams = matches.Where(m => m.team_one_score == null && m.team_two_score == null && m.match_date >= DateTime.Now.Date);
-            var recent = teams.OrderByDescending(m => m.match_date).Take(1);
+            var recent = teams.OrderBy(m => m.match_date).Take(1);
             var match1 = recent.ToList();
             Session["nextMatch"] = null;
             if (match1.Count > 0)
@@ -371,7 +373,7 @@ namespace EvriMex.Controllers
                 + Url.Content("~");
             if (!scriptName.Contains("local"))
             {
-                scriptName = scriptName.Substring(0, scriptName.LastIndexOf(':'));
+                scriptName = Request.Url.Scheme + System.Uri.SchemeDelimiter + Request.Url.Host;
             }
 
             return RedirectToAction("Index", "Home", new { returnUrl = scriptName + Request.RawUrl });
@@ -385,6 +387,8 @@ namespace EvriMex.Controllers
         {
             if (Session["Name"] != null)
             {
+                if (!Session["Role"].ToString().Equals("Admin"))
+                    return RedirectToAction("Index", "Dashboard");
                 if (ModelState.IsValid)
                 {
                     var matches = db.Matches.Find(match.match_id);
@@ -453,12 +457,14 @@ namespace EvriMex.Controllers
                 + Url.Content("~");
             if (!scriptName.Contains("local"))
             {
-                scriptName = scriptName.Substring(0, scriptName.LastIndexOf(':'));
+                scriptName = Request.Url.Scheme + System.Uri.SchemeDelimiter + Request.Url.Host;
             }
 
             return RedirectToAction("Index", "Home", new { returnUrl = scriptName + Request.RawUrl });
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteConfirmed(int id)
         {
             //2016/04/14
@@ -467,6 +473,10 @@ namespace EvriMex.Controllers
                 if (Session["Role"].ToString().Equals("Admin"))
                 {
                     Match match = db.Matches.Find(id);
+                    if (match == null)
+                    {
+                        return HttpNotFound();
+                    }
 
                     Player player = match.Players.FirstOrDefault();
 
@@ -498,7 +508,7 @@ namespace EvriMex.Controllers
                 + Url.Content("~");
             if (!scriptName.Contains("local"))
             {
-                scriptName = scriptName.Substring(0, scriptName.LastIndexOf(':'));
+                scriptName = Request.Url.Scheme + System.Uri.SchemeDelimiter + Request.Url.Host;
             }
 
             return RedirectToAction("Index", "Home", new { returnUrl = scriptName + Request.RawUrl });

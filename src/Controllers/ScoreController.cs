@@ -40,11 +40,11 @@ namespace EvriMex.Controllers
                 // they asked for.
                 string baseURL = this.Request.Url.Scheme + "://"
                          + Request.Url.Authority + Url.Content("~");
-                // Off a local host the base URL is cut at its last colon before the requested path
-                // is appended.
+                // Off a local host the base URL becomes the scheme and host name, without the port,
+                // before the requested path is appended.
                 if (!baseURL.Contains("local"))
                 {
-                    baseURL = baseURL.Substring(0, baseURL.LastIndexOf(':'));
+                    baseURL = this.Request.Url.Scheme + "://" + Request.Url.Host;
                 }
                 return RedirectToAction("Index", "Home", new { returnUrl = baseURL + Request.RawUrl });
             }
@@ -68,7 +68,7 @@ namespace EvriMex.Controllers
                          + Request.Url.Authority + Url.Content("~");
                 if (!baseURL.Contains("local"))
                 {
-                    baseURL = baseURL.Substring(0, baseURL.LastIndexOf(':'));
+                    baseURL = this.Request.Url.Scheme + "://" + Request.Url.Host;
                 }
                 return RedirectToAction("Index", "Home", new { returnUrl = baseURL + Request.RawUrl });
             }
@@ -79,6 +79,10 @@ namespace EvriMex.Controllers
             if (Session["Name"] != null)
             {
                 var search_match = db.Matches.Find(match_id);
+                if (search_match == null)
+                {
+                    return HttpNotFound();
+                }
 
                 // Added on every GET so the form always opens with this prompt shown.
                 ModelState.AddModelError(string.Empty, "Please add goal scorer(s).");
@@ -99,7 +103,7 @@ namespace EvriMex.Controllers
                          + Request.Url.Authority + Url.Content("~");
                 if (!baseURL.Contains("local"))
                 {
-                    baseURL = baseURL.Substring(0, baseURL.LastIndexOf(':'));
+                    baseURL = this.Request.Url.Scheme + "://" + Request.Url.Host;
                 }
                 return RedirectToAction("Index", "Home", new { returnUrl = baseURL + Request.RawUrl });
             }
@@ -118,15 +122,15 @@ namespace EvriMex.Controllers
             {
                 var search_match = db.Matches.Find(match_id);
 
-                // Form fields posted with one name arrive as a single comma-joined string, so each
-                // list is split below.
+                // Form fields posted with one name arrive as a single comma-joined string, so the
+                // ids are split below; the descriptions are taken one by one, as they may hold commas.
                 string player_ids = Request["player_id"];
-                string score_descriptions = Request["score_description"];
+                string[] score_descriptions = Request.Form.GetValues("score_description");
                 string limit = Request["limit"];
 
                 var selected_player_ids = player_ids.Split(',');
 
-                var descriptions = score_descriptions.Split(',');
+                var descriptions = score_descriptions;
 
                 List<Match_Scorer> match_scorers = new List<Match_Scorer>();
 
@@ -249,7 +253,7 @@ namespace EvriMex.Controllers
                          + Request.Url.Authority + Url.Content("~");
                 if (!baseURL.Contains("local"))
                 {
-                    baseURL = baseURL.Substring(0, baseURL.LastIndexOf(':'));
+                    baseURL = this.Request.Url.Scheme + "://" + Request.Url.Host;
                 }
                 return RedirectToAction("Index", "Home", new { returnUrl = baseURL + Request.RawUrl });
             }
@@ -281,7 +285,7 @@ namespace EvriMex.Controllers
                          + Request.Url.Authority + Url.Content("~");
                 if (!baseURL.Contains("local"))
                 {
-                    baseURL = baseURL.Substring(0, baseURL.LastIndexOf(':'));
+                    baseURL = this.Request.Url.Scheme + "://" + Request.Url.Host;
                 }
                 return RedirectToAction("Index", "Home", new { returnUrl = baseURL + Request.RawUrl });
             }
@@ -318,7 +322,7 @@ namespace EvriMex.Controllers
                          + Request.Url.Authority + Url.Content("~");
                 if (!baseURL.Contains("local"))
                 {
-                    baseURL = baseURL.Substring(0, baseURL.LastIndexOf(':'));
+                    baseURL = this.Request.Url.Scheme + "://" + Request.Url.Host;
                 }
                 return RedirectToAction("Index", "Home", new { returnUrl = baseURL + Request.RawUrl });
             }
@@ -346,7 +350,7 @@ namespace EvriMex.Controllers
                          + Request.Url.Authority + Url.Content("~");
                 if (!baseURL.Contains("local"))
                 {
-                    baseURL = baseURL.Substring(0, baseURL.LastIndexOf(':'));
+                    baseURL = this.Request.Url.Scheme + "://" + Request.Url.Host;
                 }
                 return RedirectToAction("Index", "Home", new { returnUrl = baseURL + Request.RawUrl });
             }
@@ -364,6 +368,10 @@ namespace EvriMex.Controllers
             {
                 // The id comes from the confirmation form posted from the GET Delete page.
                 Match_Scorer match_scorer = db.Match_Scorer.Find(id);
+                if (match_scorer == null)
+                {
+                    return HttpNotFound();
+                }
                 db.Match_Scorer.Remove(match_scorer);
                 db.SaveChanges();
                 return RedirectToAction("Index");
@@ -374,7 +382,7 @@ namespace EvriMex.Controllers
                          + Request.Url.Authority + Url.Content("~");
                 if (!baseURL.Contains("local"))
                 {
-                    baseURL = baseURL.Substring(0, baseURL.LastIndexOf(':'));
+                    baseURL = this.Request.Url.Scheme + "://" + Request.Url.Host;
                 }
                 return RedirectToAction("Index", "Home", new { returnUrl = baseURL + Request.RawUrl });
             }
