@@ -26,8 +26,9 @@ public class MatchTests(Site site) : IClassFixture<Site>
         var player = site.Member("NotAdmin");
         Assert.Equal("/Dashboard", player.GetAsync("/Match/Create").Result.RequestMessage.RequestUri.AbsolutePath);
         string tokenPage = $"/Defender/Rating?match_id={match}";
-        Assert.Equal("/Dashboard", Site.PostForm(player, tokenPage, "/Match/Create", MatchForm(wanderers, "1", "", "Player's ground", "2030-07-02 12:00")).RequestMessage.RequestUri.AbsolutePath);
-        Assert.Equal("/Dashboard", Site.PostForm(player, tokenPage, $"/Match/Edit/{match}", [.. MatchForm(wanderers, "1", "", "Player's ground", "2030-07-02 12:00"), ("match_id", $"{match}"), ("team_one", "1")]).RequestMessage.RequestUri.AbsolutePath);
+        var playerForm = MatchForm(wanderers, "1", "", "Player's ground", "2030-07-02 12:00");
+        Assert.Equal("/Dashboard", Site.PostForm(player, tokenPage, "/Match/Create", playerForm).RequestMessage.RequestUri.AbsolutePath);
+        Assert.Equal("/Dashboard", Site.PostForm(player, tokenPage, $"/Match/Edit/{match}", [.. playerForm, ("match_id", $"{match}"), ("team_one", "1")]).RequestMessage.RequestUri.AbsolutePath);
         Assert.Equal(0L, site.Sql("SELECT COUNT(*) FROM Matches WHERE venue = 'Player''s ground'"));
     }
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net.Http;
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace EvriMex.Tests;
@@ -49,8 +48,7 @@ public class MembersTests(Site site) : IClassFixture<Site>
     public void AdminUploadsAnImageAndNonImagesAreIgnored()
     {
         var admin = site.Member("Uploader", "Admin");
-        string form = admin.GetStringAsync("/Home/uploads").Result;
-        var token = Regex.Match(form, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]*)\"").Groups[1].Value;
+        var token = Site.Token(admin.GetStringAsync("/Home/uploads").Result);
         var post = new MultipartFormDataContent
         {
             { new StringContent(token), "__RequestVerificationToken" },

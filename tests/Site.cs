@@ -110,12 +110,14 @@ public sealed class Site : IDisposable
     /// <summary>Posts to the address with the anti-forgery token of another page.</summary>
     public static HttpResponseMessage PostForm(HttpClient browser, string tokenPage, string address, params (string, string)[] fields)
     {
-        string page = browser.GetStringAsync(tokenPage).Result;
-        var token = System.Text.RegularExpressions.Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]*)\"");
-        var form = new List<KeyValuePair<string, string>> { KeyValuePair.Create("__RequestVerificationToken", token.Groups[1].Value) };
+        var form = new List<KeyValuePair<string, string>> { KeyValuePair.Create("__RequestVerificationToken", Token(browser.GetStringAsync(tokenPage).Result)) };
         foreach (var (name, value) in fields) form.Add(KeyValuePair.Create(name, value));
         return browser.PostAsync(address, new FormUrlEncodedContent(form)).Result;
     }
+
+    /// <summary>The anti-forgery token of the first form on the page.</summary>
+    public static string Token(string page) =>
+        System.Text.RegularExpressions.Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]*)\"").Groups[1].Value;
 
     /// <summary>A browser signed in as a new player with this role.</summary>
     public HttpClient Member(string name, string role = "Player")

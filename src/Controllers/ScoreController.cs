@@ -125,12 +125,11 @@ namespace EvriMex.Controllers
                 // Form fields posted with one name arrive as a single comma-joined string, so the
                 // ids are split below; the descriptions are taken one by one, as they may hold commas.
                 string player_ids = Request["player_id"];
-                string[] score_descriptions = Request.Form.GetValues("score_description");
                 string limit = Request["limit"];
 
                 var selected_player_ids = player_ids.Split(',');
 
-                var descriptions = score_descriptions;
+                var descriptions = Request.Form.GetValues("score_description");
 
                 List<Match_Scorer> match_scorers = new List<Match_Scorer>();
 
