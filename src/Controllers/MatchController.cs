@@ -126,22 +126,22 @@ namespace EvriMex.Controllers
 
             foreach (Match_Scorer scorer in scs)
             {
-                //find the name of the assit
-                string assit = "";
+                //find the name of the assist
+                string assist = "";
                 if (scorer.assist_player_id != null)
                 {
-                    foreach (Player p in players.ToList())
+                    foreach (Player p in players)
                     {
                         if (p.player_id == scorer.assist_player_id)
                         {
-                            assit = p.name;
+                            assist = p.name;
                             break;
                         }
                     }
                 }
 
                 scorers.Add(new Match_Scorer_Details(scorer.player_id, scorer.Player.name, scorer.score,
-                    scorer.score_description, assit, scorer.Player.match_position));
+                    scorer.score_description, assist, scorer.Player.match_position));
             }
 
             foreach (Match_Defender defender in ds)
@@ -281,24 +281,24 @@ namespace EvriMex.Controllers
         //2016/04/20 #description: to update the next match shown in the dashboard
         private void next_match_update()
         {
-            var scs = db.Matches.ToList();
+            var all_matches = db.Matches.ToList();
             var matches = new List<Match_Details>();
 
-            var players = db.Teams.ToList();
+            var teams = db.Teams.ToList();
 
-            foreach (Match match in scs)
+            foreach (Match match in all_matches)
             {
                 string team_one = "";
                 string team_two = "";
-                foreach (var p in players.ToList())
+                foreach (var t in teams)
                 {
-                    if (match.team_one == p.team_id)
+                    if (match.team_one == t.team_id)
                     {
-                        team_one = p.name;
+                        team_one = t.name;
                     }
-                    else if (match.team_two == p.team_id)
+                    else if (match.team_two == t.team_id)
                     {
-                        team_two = p.name;
+                        team_two = t.name;
                     }
                 }
 
@@ -307,13 +307,11 @@ namespace EvriMex.Controllers
                     match.match_id, match.match_description, 0.0, 0));
             }
 
-            var teams = matches.Where(m => m.team_one_score == null && m.team_two_score == null && m.match_date >= DateTime.Now.Date);
-            var recent = teams.OrderBy(m => m.match_date).Take(1);
-            var match1 = recent.ToList();
-            Session["nextMatch"] = null;
-            if (match1.Count > 0)
+            var upcoming = matches.Where(m => m.team_one_score == null && m.team_two_score == null && m.match_date >= DateTime.Now.Date);
+            var next_match = upcoming.OrderBy(m => m.match_date).Take(1).ToList();
+            if (next_match.Count > 0)
             {
-                Session["nextMatch"] = match1[0];
+                Session["nextMatch"] = next_match[0];
             }
             else
             {
@@ -518,7 +516,7 @@ namespace EvriMex.Controllers
         {
             foreach (var listItem in list.ToList())
             {
-                if (listItem.Text.ToString().Contains(item))
+                if (listItem.Text.Contains(item))
                 {
                     var temp = listItem;
                     list[list.IndexOf(listItem)] = list[0];
@@ -532,7 +530,7 @@ namespace EvriMex.Controllers
         {
             int?[] player_ids = null;
 
-            if (data != "" && data != string.Empty)
+            if (data != "")
             {
                 //2016/02/17 #description: find all the players with n nth name following the actual name
                 string[] names = data.Split(',');
