@@ -50,12 +50,11 @@ namespace EvriMex.Controllers
             var latest_matches_played = match_details.Where(m => m.team_one_score != null && m.team_two_score != null)
                 .OrderByDescending(m => m.match_date).Take(4).ToList();
 
-            var latest_mathces_to_be_played = match_details.Where(m => m.team_one_score == null && m.team_two_score == null
+            var latest_matches_to_be_played = match_details.Where(m => m.team_one_score == null && m.team_two_score == null
             && m.match_date >= DateTime.Now.Date).OrderBy(m => m.match_date).Take(1).ToList();
 
             if (latest_matches_played.Count > 0)
             {
-                Session["match1"] = null;
                 Session["match1"] = latest_matches_played[0];
             }
             else
@@ -63,9 +62,6 @@ namespace EvriMex.Controllers
 
             if (latest_matches_played.Count > 1)
             {
-                Session["match2"] = null;
-
-
                 Session["match2"] = latest_matches_played[1];
             }
             else
@@ -73,8 +69,6 @@ namespace EvriMex.Controllers
 
             if (latest_matches_played.Count > 2)
             {
-                Session["match3"] = null;
-
                 Session["match3"] = latest_matches_played[2];
             }
             else
@@ -82,18 +76,14 @@ namespace EvriMex.Controllers
 
             if (latest_matches_played.Count > 3)
             {
-                Session["match4"] = null;
-
                 Session["match4"] = latest_matches_played[3];
             }
             else
                 Session["match4"] = null;
 
-            if (latest_mathces_to_be_played.Count() > 0)
+            if (latest_matches_to_be_played.Count() > 0)
             {
-                Session["nextMatch"] = null;
-
-                Session["nextMatch"] = latest_mathces_to_be_played[0];
+                Session["nextMatch"] = latest_matches_to_be_played[0];
             }
             else
                 Session["nextMatch"] = null;
@@ -103,10 +93,6 @@ namespace EvriMex.Controllers
             int played_matches_count = db.Matches.Count(m => m.team_one_score != null && m.team_two_score != null);
             int opponent_team_count = db.Teams.Count();
             int ever_players_count = db.Players.Count();
-
-            Session["played_matches"] = null;
-            Session["opponent_teams"] = null;
-            Session["ever_players"] = null;
 
             Session["played_matches"] = played_matches_count;
             Session["opponent_teams"] = opponent_team_count;
@@ -196,13 +182,6 @@ namespace EvriMex.Controllers
 
         private void uploadContentToFile(string bg1, string bg2, string bg3)
         {
-            string URL = string.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
-
-            if (!URL.Contains("local"))
-            {
-                URL = string.Format("{0}://{1}", Request.Url.Scheme, Request.Url.Host);
-            }
-
             string allStatus = "bg1," + bg1 + "\r\n" + "bg2,"
                 + bg2 + "\r\n" + "bg3," + bg3;
 
@@ -228,8 +207,8 @@ namespace EvriMex.Controllers
             {
                 string pic = filename + extension;
                 path = URL + "/data1/images/" + pic;
-                string path2 = System.IO.Path.Combine(Server.MapPath("~/data1/images/"), "" + pic);
-                file.SaveAs(path2);
+                string file_path = System.IO.Path.Combine(Server.MapPath("~/data1/images/"), pic);
+                file.SaveAs(file_path);
             }
             return path;
         }
@@ -290,14 +269,14 @@ namespace EvriMex.Controllers
         {
             try
             {
-                var senderEmail1 = "info@mailhost.example";
+                var fromEmail = "info@mailhost.example";
                 var senderEmail = "info@mailhost.example";
                 var password = "YOUR_SMTP_PASSWORD";
-                var receiverEmail1 = "info@mailhost.example";
+                var receiverEmails = "info@mailhost.example";
 
                 var toAddresses = new MailAddressCollection();
 
-                foreach (var s in receiverEmail1.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries))
+                foreach (var s in receiverEmails.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries))
                 {
                     MailAddress sendTo = new MailAddress(s, "Sports Club");
                     toAddresses.Add(sendTo);
@@ -309,7 +288,7 @@ namespace EvriMex.Controllers
                 mail.Body = "I am " + name + "\n-----------------------------\nMessage: \n" + body
                     + " \n-----------------------------\nUser Information:\nPlayer Id: " + Session["Id"] +
                     "\nRole: " + Session["Role"] + "\nName: " + Session["Name"];
-                mail.From = new MailAddress(senderEmail1);
+                mail.From = new MailAddress(fromEmail);
                 foreach (var to in toAddresses)
                     mail.To.Add(to);
                 mail.Subject = sub;
