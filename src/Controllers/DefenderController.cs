@@ -89,28 +89,22 @@ namespace EvriMex.Controllers
 
                 List<int> players = new List<int>();
                 List<int> ratings = new List<int>();
-                List<string> rate_descriptions = new List<string>();
 
                 for (int i = 0; i < player_id.Length; i++)
                 {
                     string pl_id = player_id[i];
-                    int var_pl = 0;
+                    int player = 0;
 
-                    if (pl_id != "" && pl_id != String.Empty)
+                    if (pl_id != "")
                     {
-                        var_pl = int.Parse(pl_id);
+                        player = int.Parse(pl_id);
                     }
                     else
                     {
                         return RedirectToAction("Rating", "Defender", new { match_id = match_id });
                     }
 
-                    players.Add(var_pl);
-                }
-
-                for (int i = 0; i < rate_description.Length; i++)
-                {
-                    rate_descriptions.Add(rate_description[i]);
+                    players.Add(player);
                 }
 
                 for (int i = 0; i < rating.Length; i++)
@@ -121,7 +115,7 @@ namespace EvriMex.Controllers
 
                 for (int i = 0; i < players.Count; i++)
                 {
-                    defender.Add(new Match_Defender(players[i], match_id, ratings[i], rate_descriptions[i]));
+                    defender.Add(new Match_Defender(players[i], match_id, ratings[i], rate_description[i]));
                 }
 
 

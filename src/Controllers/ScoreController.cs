@@ -125,7 +125,6 @@ namespace EvriMex.Controllers
                 // Form fields posted with one name arrive as a single comma-joined string, so the
                 // ids are split below; the descriptions are taken one by one, as they may hold commas.
                 string player_ids = Request["player_id"];
-                string limit = Request["limit"];
 
                 var selected_player_ids = player_ids.Split(',');
 
@@ -136,8 +135,6 @@ namespace EvriMex.Controllers
                 List<int> temp_player_ids = new List<int>();
 
                 List<int?> temp_assist_ids = new List<int?>();
-
-                List<string> player_ids_goals_and_assists = new List<string>();
 
                 // player_id values alternate scorer, then assist, per goal. Even positions are
                 // scorers and must be filled, or the form is shown again with nothing saved. Odd
@@ -151,7 +148,7 @@ namespace EvriMex.Controllers
 
                         int temp_int = 0;
 
-                        if (temp_item != ""  && temp_item!=string.Empty)
+                        if (temp_item != "")
                         {
                             temp_int = Int32.Parse(temp_item);
                         }
@@ -167,17 +164,12 @@ namespace EvriMex.Controllers
 
                         int? temp_int = null;
 
-                        if (temp_item != "" && temp_item != string.Empty)
+                        if (temp_item != "")
                         {
                             temp_int = Int32.Parse(temp_item);
                         }
                         temp_assist_ids.Add(temp_int);
                     }
-                }
-
-                for (int i = 0; i < descriptions.Length; i++)
-                {
-                    player_ids_goals_and_assists.Add(descriptions[i]);
                 }
 
                 // The i-th description belongs to the i-th goal, in the order the rows were
@@ -186,7 +178,7 @@ namespace EvriMex.Controllers
                 {
                     // Each goal first becomes its own one-goal entry so identical rows can be
                     // merged next.
-                    match_scorers.Add(new Match_Scorer(temp_player_ids[i], match_id, 1, player_ids_goals_and_assists[i], temp_assist_ids[i]));
+                    match_scorers.Add(new Match_Scorer(temp_player_ids[i], match_id, 1, descriptions[i], temp_assist_ids[i]));
                 }
 
                 // Goals with the same scorer and the same assister merge into one entry whose goal
@@ -194,14 +186,14 @@ namespace EvriMex.Controllers
                 // goals by 4, two assisted by 7 and one unassisted, give two entries: 4/7 with 2
                 // goals and 4/none with 1.
                 var query = from m in match_scorers
-                            group m by new { m.player_id, m.assist_player_id } into group1
+                            group m by new { m.player_id, m.assist_player_id } into @group
                             select new
                             {
-                                player_id = group1.First().player_id,
-                                match_id = group1.First().match_id,
-                                goals = group1.Count(),
-                                score_desc = group1.First().score_description,
-                                assist_id = group1.First().assist_player_id
+                                player_id = @group.First().player_id,
+                                match_id = @group.First().match_id,
+                                goals = @group.Count(),
+                                score_desc = @group.First().score_description,
+                                assist_id = @group.First().assist_player_id
                             };
 
                 // Saving replaces every scorer entry already held for this match, so posting the
