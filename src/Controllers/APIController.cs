@@ -23,10 +23,10 @@ namespace EvriMex.Controllers
         [Route("Players")]
         public IEnumerable<string> GetPlayer()
         {
-            List<Player> p = db.Players.ToList();
-            string[] names = new string[p.Count];
+            List<Player> players = db.Players.ToList();
+            string[] names = new string[players.Count];
             int i = 0;
-            foreach (Player player in p)
+            foreach (Player player in players)
             {
                 names[i++] = player.name;
             }

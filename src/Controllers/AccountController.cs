@@ -27,7 +27,7 @@ namespace EvriMex.Controllers
 
                 Player p = new Player();
                
-                if (db.Players.Count(m => m.player_id != null) == 0)
+                if (db.Players.Count() == 0)
                 {
                     p.name = "Jordan";
                     p.username = "jordan";
@@ -109,8 +109,7 @@ namespace EvriMex.Controllers
 
             if (authCookie != null)
             {
-                FormsAuthenticationTicket ticket = null;
-                ticket = FormsAuthentication.Decrypt(authCookie.Value);
+                FormsAuthenticationTicket ticket = FormsAuthentication.Decrypt(authCookie.Value);
 
                
                 if ((ticket != null) && !(ticket.Expired))

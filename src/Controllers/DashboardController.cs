@@ -71,30 +71,30 @@ namespace EvriMex.Controllers
                     if (goals > 0)
                     {
                         // Example: 7 goals over 3 played matches gives 2.333…, rounded to 2.33.
-                        avg_goals = (double)goals / (double)played_matches;
+                        avg_goals = (double)goals / played_matches;
                         avg_goals = Math.Round(avg_goals, 2);
                     }
 
                     
                     // TruncateTime runs in the database and drops the time part, so matches are
                     // counted per calendar day.
-                    var series_chart = db.Matches.GroupBy(m => EntityFunctions.TruncateTime(m.match_date)).Select(m => new { Date = m.Key.Value, Count = m.Count() });
-                    var jarray_d = series_chart.OrderBy(m => m.Date).ToList();
-                    var series_chart1 = db.Match_Scorer.GroupBy(m => m.Player.name).Select(m => new { Name = m.Key, Goals = m.Sum(s => s.score) });
-                    var jarray_g = series_chart1.OrderByDescending(s => s.Goals).ToList();
+                    var matches_per_day = db.Matches.GroupBy(m => EntityFunctions.TruncateTime(m.match_date)).Select(m => new { Date = m.Key.Value, Count = m.Count() });
+                    var match_days = matches_per_day.OrderBy(m => m.Date).ToList();
+                    var goals_per_player = db.Match_Scorer.GroupBy(m => m.Player.name).Select(m => new { Name = m.Key, Goals = m.Sum(s => s.score) });
+                    var top_scorers = goals_per_player.OrderByDescending(s => s.Goals).ToList();
 
                     List<KeyValuePair<string, string>> points = new List<KeyValuePair<string, string>>();
-                    foreach(var p in jarray_d)
+                    foreach(var p in match_days)
                     {
                         
                         // Invariant culture keeps chart dates as yyyy-MM-dd whatever the server's
                         // locale.
                         points.Add(new KeyValuePair<string, string>(p.Date.ToString("yyyy-MM-dd" ,CultureInfo.InvariantCulture), p.Count.ToString()));
                     }
-                    List<KeyValuePair<string, string>> points1 = new List<KeyValuePair<string, string>>();
-                    foreach (var p in jarray_g)
+                    List<KeyValuePair<string, string>> scorer_points = new List<KeyValuePair<string, string>>();
+                    foreach (var p in top_scorers)
                     {
-                        points1.Add(new KeyValuePair<string, string>(p.Name.ToString(), p.Goals.ToString()));
+                        scorer_points.Add(new KeyValuePair<string, string>(p.Name, p.Goals.ToString()));
                     }
                     double avg = 0.0;
                     try
@@ -104,7 +104,7 @@ namespace EvriMex.Controllers
                         // the "0.00" format.
                         avg = Convert.ToDouble(String.Format("{0:0.00}", player.Match_Defender.Average(m => m.rating)));
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
 
                     }
@@ -122,11 +122,11 @@ namespace EvriMex.Controllers
                     ViewBag.position = player.match_position;
                     ViewBag.rating = avg;
                     ViewBag.match_count = points;
-                    ViewBag.top_scorers = points1;
+                    ViewBag.top_scorers = scorer_points;
                     ViewBag.news = db.News.Where(m => m.status == 1).ToList();
                     return View();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return RedirectToAction("Index", "Home");
                 }
